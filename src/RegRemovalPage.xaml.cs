@@ -24,7 +24,7 @@ namespace GrapeCity.Tools.TelnoVel.Pages
         {
             InitializeComponent();
             var regCount=
-                GlobalVariables.RemoveDocument.Root.Descendants("Registries")?.FirstOrDefault().Descendants()?.Count();
+                GlobalVariables.RemoveDocument.Root.Descendants("Registries")?.FirstOrDefault()?.Descendants()?.Count();
             // The maximum is only assigned when a count was produced; otherwise the default
             // maximum stays.
             if (regCount != null) pgBar.Maximum = (int)regCount;

@@ -25,7 +25,7 @@ namespace GrapeCity.Tools.TelnoVel.Pages
             InitializeComponent();
             var vsixcount=
                 GlobalVariables.RemoveDocument.Root.Descendants("vsixes")?.
-                FirstOrDefault().Descendants().Count();
+                FirstOrDefault()?.Descendants().Count();
             // The maximum is only assigned when a count was produced.
             if (vsixcount != null) pgBar.Maximum = (int)vsixcount;
             pgBar.Value = 0;

@@ -115,6 +115,19 @@ namespace GrapeCity.Tools.TelnoVel.Tests
         }
 
         [Fact]
+        public void RegistryAndVsixStepsSucceedWithoutTheirNode()
+        {
+            Document("<Msis />");
+            var reg = new RegRemOps();
+            reg.ProgressCompleted += OnCompleted;
+            reg.RemoveRegisties();
+            var vsix = new VsixOperations();
+            vsix.ProgressCompleted += OnCompleted;
+            vsix.UninstallVsix();
+            Assert.Equal(new[] { true, true }, completed);
+        }
+
+        [Fact]
         public void UninstallMsisRemovesOnlyTheListedProducts()
         {
             const string uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";

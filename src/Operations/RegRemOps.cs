@@ -29,7 +29,7 @@ namespace GrapeCity.Tools.TelnoVel.Operations
         public void RemoveRegisties()
         {
             MiscOps.RunItems(this,
-                GlobalVariables.RemoveDocument.Root.Descendants("Registries").First().Descendants().Select(e => e.Value),
+                GlobalVariables.RemoveDocument.Root.Descendants("Registries").Take(1).SelectMany(n => n.Descendants()).Select(e => e.Value),
                 RemoveKey, ProgressChanged, ProgressCompleted);
         }
 

@@ -18,7 +18,7 @@ namespace GrapeCity.Tools.TelnoVel.Operations
         public void UninstallVsix()
         {
             MiscOps.RunItems(this,
-                GlobalVariables.RemoveDocument.Root.Descendants("vsixes").First().Descendants().Select(e => e.Value),
+                GlobalVariables.RemoveDocument.Root.Descendants("vsixes").Take(1).SelectMany(n => n.Descendants()).Select(e => e.Value),
                 id => MiscOps.RunTool(GlobalVariables.VsixInstallerPath, "/q /u:" + id) == 0,
                 ProgressChanged, ProgressCompleted);
         }
