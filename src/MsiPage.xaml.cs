@@ -35,8 +35,7 @@ namespace GrapeCity.Tools.TelnoVel.Pages
             // starting a worker.
             if (GlobalVariables.MsiUninstallStrings.Count()==0)
             {
-                var vsixpage = new CommonRemoval();
-                NavigationService.Navigate(vsixpage);
+                NavigationService.Navigate(new CommonRemoval());
                 return;
             }
             // Uninstalling runs on a background task so the progress bar can repaint.
@@ -62,13 +61,11 @@ namespace GrapeCity.Tools.TelnoVel.Pages
             {
                 if(arg.Success)
                 {
-                    var vsixpage = new CommonRemoval();
-                    NavigationService.Navigate(vsixpage);
+                    NavigationService.Navigate(new CommonRemoval());
                 }
                 else
                 {
-                    var errorpage = new ErrorPage();
-                    NavigationService.Navigate(errorpage);
+                    NavigationService.Navigate(new ErrorPage());
                 }
             })
             );

@@ -55,12 +55,10 @@ namespace GrapeCity.Tools.TelnoVel.Pages
             {
                 if(!arg.Success)
                 {
-                    var err = new ErrorPage();
-                    NavigationService.Navigate(err);
+                    NavigationService.Navigate(new ErrorPage());
                 }else
                 {
-                    var msipage = new MsiPage();
-                    NavigationService.Navigate(msipage);
+                    NavigationService.Navigate(new MsiPage());
                 }
             })
             );

@@ -55,12 +55,10 @@ namespace GrapeCity.Tools.TelnoVel.Pages
             {
                 if(!arg.Success)
                 {
-                    var err = new ErrorPage();
-                    NavigationService.Navigate(err);
+                    NavigationService.Navigate(new ErrorPage());
                     return;
                 }
-                var regpage = new RegRemovalPage();
-                NavigationService.Navigate(regpage);
+                NavigationService.Navigate(new RegRemovalPage());
             })
             );
         }

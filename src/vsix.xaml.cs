@@ -57,13 +57,11 @@ namespace GrapeCity.Tools.TelnoVel.Pages
             {
                 if(((ProgressCompletedArgs)e).Success)
                 {
-                    var successpage = new SuccessPage();
-                    NavigationService.Navigate(successpage);
+                    NavigationService.Navigate(new SuccessPage());
                     return;
                 }
 
-                var errorpage = new ErrorPage();
-                NavigationService.Navigate(errorpage);
+                NavigationService.Navigate(new ErrorPage());
             })
             );
         }
