@@ -23,7 +23,7 @@ namespace GrapeCity.Tools.TelnoVel.Pages
         public ErrorPage()
         {
             InitializeComponent();
-            pImage.AnimatedBitmap = (System.Drawing.Bitmap)Properties.Resources.spinner;
+            pImage.AnimatedBitmap = Properties.Resources.spinner;
             mbrdr.Visibility = Visibility.Hidden;
             pBrdr.Visibility = Visibility.Visible;
             this.Loaded+=ErrorPage_Loaded;

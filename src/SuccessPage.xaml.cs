@@ -24,7 +24,7 @@ namespace GrapeCity.Tools.TelnoVel.Pages
         {
             InitializeComponent();
 
-            pImage.AnimatedBitmap = (System.Drawing.Bitmap)Properties.Resources.spinner;
+            pImage.AnimatedBitmap = Properties.Resources.spinner;
             mBrdr.Visibility = Visibility.Hidden;
             pBrdr.Visibility = Visibility.Visible;
             this.Loaded+=SuccessPage_Loaded;
