@@ -40,7 +40,7 @@ namespace GrapeCity.Tools.TelnoVel.Pages
                 var regRemOp = new RegRemOps();
                 regRemOp.ProgressChanged += this.RegRemOps_ProgressChanged;
                 regRemOp.ProgressCompleted += this.RegRemOps_ProgressCompleted;
-                regRemOp.RemoveRegisties();
+                regRemOp.RemoveRegistries();
             });
         }
 

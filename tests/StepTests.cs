@@ -78,7 +78,7 @@ namespace GrapeCity.Tools.TelnoVel.Tests
         }
 
         [Fact]
-        public void RemoveRegistiesDeletesKeysWithSubkeys()
+        public void RemoveRegistriesDeletesKeysWithSubkeys()
         {
             using (var key = Registry.CurrentUser.CreateSubKey(@"Software\TelnoVelTests\A\Sub"))
             {
@@ -91,7 +91,7 @@ namespace GrapeCity.Tools.TelnoVel.Tests
             var op = new RegRemOps();
             op.ProgressChanged += OnChanged;
             op.ProgressCompleted += OnCompleted;
-            op.RemoveRegisties();
+            op.RemoveRegistries();
             Assert.Equal(new[] { true }, completed);
             Assert.Equal(3, changed);
             Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\TelnoVelTests\A"));
@@ -100,14 +100,14 @@ namespace GrapeCity.Tools.TelnoVel.Tests
         }
 
         [Fact]
-        public void RemoveRegistiesFailsOnAnUnknownHiveAndGoesOn()
+        public void RemoveRegistriesFailsOnAnUnknownHiveAndGoesOn()
         {
             Registry.CurrentUser.CreateSubKey(@"Software\TelnoVelTests\B").Close();
             Document(@"<Registries><Key>HKEY_NOWHERE\Software\X</Key>
                 <Key>HKEY_CURRENT_USER\Software\TelnoVelTests\B</Key></Registries>");
             var op = new RegRemOps();
             op.ProgressCompleted += OnCompleted;
-            op.RemoveRegisties();
+            op.RemoveRegistries();
             Assert.Equal(new[] { false }, completed);
             Assert.Contains("HKEY_NOWHERE", GlobalVariables.Log);
             Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\TelnoVelTests\B"));
@@ -120,7 +120,7 @@ namespace GrapeCity.Tools.TelnoVel.Tests
             Document("<Msis />");
             var reg = new RegRemOps();
             reg.ProgressCompleted += OnCompleted;
-            reg.RemoveRegisties();
+            reg.RemoveRegistries();
             var vsix = new VsixOperations();
             vsix.ProgressCompleted += OnCompleted;
             vsix.UninstallVsix();

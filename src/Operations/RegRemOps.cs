@@ -26,7 +26,7 @@ namespace GrapeCity.Tools.TelnoVel.Operations
         /// Deletes every key below the first Registries node with all its subkeys; a key that is
         /// already gone counts as removed.
         /// </summary>
-        public void RemoveRegisties()
+        public void RemoveRegistries()
         {
             MiscOps.RunItems(this,
                 GlobalVariables.RemoveDocument.Root.Descendants("Registries").Take(1).SelectMany(n => n.Descendants()).Select(e => e.Value),
